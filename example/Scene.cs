@@ -108,7 +108,7 @@ public class Scene
         {
             var eyes = Add<NpcEyes>("Eyes", prey, 0, 0, 10).gameObject.AddComponent<Collider>();
             eyes.isTrigger = true;
-            eyes.radius = 10;
+            eyes.radius = 8;
             var ears = Add<NpcEars>("Ears", prey).gameObject.AddComponent<Collider>();
             ears.isTrigger = true;
             ears.radius = 12;
@@ -212,7 +212,7 @@ public class Scene
     {
         string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         GameObject target = null, button;
-        if (w.Length > 1 && w[0] != "wait" && w[0] != "key" && (!objects.TryGetValue(w[1], out target) || !target.activeInHierarchy))
+        if (w.Length > 1 && w[0] == "send" && (!objects.TryGetValue(w[1], out target) || !target.activeInHierarchy))
             Console.WriteLine(w[1] + " is not on screen");
         else if (w.Length > 2 && w[0] == "send" && objects.TryGetValue(w[2], out button) && (!button.activeInHierarchy || button.GetComponent<Collider>() != null && !button.GetComponent<Collider>().enabled))
             Console.WriteLine(w[2] + " cannot be clicked");

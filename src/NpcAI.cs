@@ -59,7 +59,7 @@ public class NpcAI : ICharacter
             float distance = Vector3.Distance(cachedTransform.position, player.cachedTransform.position);
             if (IsAlive())
             {
-                if (aiState == AiState.Idle && (IsSeeEnemy || IsHearEnemy) && player.IsAlive())
+                if (aiState == AiState.Idle && (IsSeeEnemy || IsHearEnemy) && player.IsAlive() && distance < ESCAPE_DISTANCE)
                     aiState = attackMax > 0 ? AiState.Attack : AiState.Escape;
                 else if (aiState != AiState.Idle && (distance > ESCAPE_DISTANCE || !player.IsAlive()))
                     aiState = AiState.Idle;
