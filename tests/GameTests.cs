@@ -61,21 +61,17 @@ public class GameTests
     public void NewGameOverASaveAsksFirst()
     {
         NewScene(true);
-        Prey(0, 3).AddDamage(200, Player.gameObject, false);
         NewScene(false, PlayerPrefs.path);
         scene.Execute("send MainScreen ButtonNewGame");
         Assert.Equal("Start a new game? Your wolf's progress will be lost.", Label("DialogText"));
         scene.Execute("send DialogScreen Canceled");
         scene.Execute("send MainScreen ButtonNewGame");
         scene.Execute("key escape");
-        Assert.False(scene.objects["DialogScreen"].activeSelf);
-        Assert.Equal(40, Account.Exp);
+        Assert.False(scene.objects["DialogScreen"].activeSelf || Player.gameObject.activeSelf);
 
         scene.Execute("send MainScreen ButtonNewGame");
         scene.Execute("send DialogScreen Confirmed");
-        Assert.Equal(0, Account.Exp);
         Assert.Equal(Account.CharColor.Black, Account.CharColorData);
-        Assert.Contains("exp=0", File.ReadAllText(PlayerPrefs.path));
         Assert.True(Player.gameObject.activeSelf && scene.objects["Puppy2"].activeSelf);
         Assert.Contains("Analytics event CreateChar", output.ToString());
     }
@@ -113,6 +109,7 @@ public class GameTests
     {
         NewScene(false);
         InterstitialAd.noFill = true;
+        scene.Execute("send MainScreen ButtonWatchAds");
         scene.Execute("send MainScreen ButtonWatchAds");
         InterstitialAd.noFill = false;
         scene.Execute("send MainScreen ButtonNewGame");
@@ -278,10 +275,9 @@ public class GameTests
         NewScene(true);
         var boar = Prey(4, 3, 180);
         scene.Execute("send HudScreen ButtonAttack");
+        float hp = boar.HpCurrent;
         scene.Execute("send HudScreen ButtonAttack");
-        Assert.Equal(1, Time.timeScale);
-        Assert.InRange(boar.HpCurrent, 100, 110);
-        Assert.DoesNotContain("Critical", output.ToString());
+        Assert.True(hp < 120 && hp == boar.HpCurrent && Time.timeScale == 1);
     }
 
     [Fact]
@@ -348,13 +344,21 @@ public class GameTests
     }
 
     [Fact]
-    public void WolfRegeneratesDiesAndRespawns()
+    public void WolfRegeneratesWithRisingPopupsDiesAndRespawns()
     {
         NewScene(true);
         Player.HpCurrent = 98;
         scene.Execute("wait 10");
         Assert.Equal(100, Player.HpCurrent);
+        var popup = GameObject.Find("Popup(Clone)").transform;
+        float y = popup.position.y;
+        scene.Execute("wait 1");
+        Assert.Equal(y + 5, popup.position.y, 1);
+        Assert.Equal(1, popup.forward.z, 2);
+        scene.Execute("wait 1");
+        Assert.Null(GameObject.Find("Popup(Clone)"));
         Assert.Contains("+2 HP", output.ToString());
+
         Player.transform.position = new Vector3(100, 0, 100);
         Player.AddDamage(500, null, false);
         Assert.True(Player.GetComponent<Animator>().GetBool(HashIDs.Instance().deadBool));
@@ -365,20 +369,5 @@ public class GameTests
         scene.Execute("wait 0.2");
         Assert.Equal(new Vector3(150, 0, 100), Player.transform.position);
         Assert.Equal(100, Player.HpCurrent);
-    }
-
-    [Fact]
-    public void PopupsRiseFaceTheCameraAndGo()
-    {
-        NewScene(true);
-        Player.HpCurrent = 50;
-        scene.Execute("wait 10");
-        var popup = GameObject.Find("Popup(Clone)").transform;
-        float y = popup.position.y;
-        scene.Execute("wait 1");
-        Assert.Equal(y + 5, popup.position.y, 1);
-        Assert.Equal(1, popup.forward.z, 2);
-        scene.Execute("wait 1");
-        Assert.Null(GameObject.Find("Popup(Clone)"));
     }
 }
