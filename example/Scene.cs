@@ -247,8 +247,11 @@ public class Scene
     {
         var shown = new[] { "MainScreen", "DialogScreen", "CreateCharacterScreen", "HudScreen", "SkillsScreen", "MenuCamera" }.Where(n => objects[n].activeInHierarchy);
         string status = "[" + string.Join(", ", shown) + "]";
+        if (objects["MenuCamera"].activeSelf)
+            status += string.Format(" menu camera facing {0:0}", objects["MenuCamera"].transform.rotation.eulerAngles.y);
         if (player.gameObject.activeInHierarchy)
-            status += string.Format(" wolf {0} HP {1:0}/{2:0} level {3} exp {4}/{5}", player.transform.position, player.HpCurrent, player.HpMax, Account.Level, Account.Exp, Account.ExpToNextLevel);
+            status += string.Format(" wolf {0} facing {6:0} HP {1:0}/{2:0} level {3} exp {4}/{5}", player.transform.position, player.HpCurrent, player.HpMax, Account.Level, Account.Exp, Account.ExpToNextLevel,
+                player.transform.rotation.eulerAngles.y);
         var prey = spawner.targetNpc == null ? null : spawner.targetNpc.GetComponent<NpcAI>();
         if (prey != null)
             status += string.Format(" | {0} {5} HP {1:0} at {2:0.0}{3}{4}", prey.gameObject.name, prey.HpCurrent, Vector3.Distance(prey.transform.position, player.transform.position),

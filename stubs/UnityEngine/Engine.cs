@@ -100,6 +100,8 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Component
     {
         public Material sharedMaterial;
+
+        internal override string Shown() { return sharedMaterial.mainTexture == null ? null : gameObject.name + " wears " + sharedMaterial.mainTexture.name; }
     }
 
     public class AudioSource : Component

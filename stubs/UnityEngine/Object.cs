@@ -294,9 +294,9 @@ namespace UnityEngine
                 destroyAt.Remove(d);
                 DestroyNow(d.Key);
             }
-            foreach (var c in All<Component>())
+            foreach (var c in objects.SelectMany(o => o.components).ToList())
             {
-                string line = c.Shown();
+                string line = c.gameObject.activeInHierarchy ? c.Shown() : null;
                 if (line != null && line != c.shownLine)
                     Print(line);
                 c.shownLine = line;
