@@ -250,12 +250,14 @@ public class Scene
         if (objects["MenuCamera"].activeSelf)
             status += string.Format(" menu camera facing {0:0}", objects["MenuCamera"].transform.rotation.eulerAngles.y);
         if (player.gameObject.activeInHierarchy)
-            status += string.Format(" wolf {0} facing {6:0} HP {1:0}/{2:0} level {3} exp {4}/{5}", player.transform.position, player.HpCurrent, player.HpMax, Account.Level, Account.Exp, Account.ExpToNextLevel,
-                player.transform.rotation.eulerAngles.y);
+            status += string.Format(" wolf {0} facing {6:0} view {7:0} HP {1:0}/{2:0} level {3} exp {4}/{5}", player.transform.position, player.HpCurrent, player.HpMax, Account.Level, Account.Exp, Account.ExpToNextLevel,
+                player.transform.rotation.eulerAngles.y, Camera.main.fieldOfView);
         var prey = spawner.targetNpc == null ? null : spawner.targetNpc.GetComponent<NpcAI>();
         if (prey != null)
             status += string.Format(" | {0} {5} HP {1:0} at {2:0.0}{3}{4}", prey.gameObject.name, prey.HpCurrent, Vector3.Distance(prey.transform.position, player.transform.position),
                 prey.IsAlive() ? "" : " dead", prey.IsIdle() ? " idle" : " " + prey.aiState, prey.transform.position);
+        foreach (var member in GameObject.FindGameObjectsWithTag(Tags.NPC).Select(o => o.GetComponent<PackMemberAI>()).Where(m => m != null))
+            status += string.Format(" | member {0} {1} {2}", member.memberNumber, member.transform.position, member.aiState);
         return status;
     }
 }
