@@ -309,6 +309,7 @@ public class GameTests
         Assert.Equal(25, Account.Level);
         Assert.Equal(1f, member.transform.localScale.x);
         Assert.Equal("You are the leader of the forest. The game is over!", Label("NotificationLabel1"));
+        Assert.Equal(1f, scene.objects["Skill25"].GetComponent<UIWidget>().alpha);
         Assert.NotNull(typeof(PlayerController).GetField("packMember2", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Player));
     }
 
