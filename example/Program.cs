@@ -1,6 +1,7 @@
 // The host: builds the scene, then runs one typed command a line until input ends or the game quits,
 // printing what the screen would show and a status line after each.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class Program
@@ -12,7 +13,14 @@ public static class Program
         string line;
         while (!Application.isQuitting && (line = Console.ReadLine()) != null)
         {
-            scene.Execute(line);
+            try
+            {
+                scene.Execute(line);
+            }
+            catch (Exception e) when (e is FormatException || e is KeyNotFoundException)
+            {
+                Console.WriteLine("no such object or number in: " + line);
+            }
             Console.WriteLine(scene.Status());
         }
     }

@@ -5,6 +5,8 @@ using UnityEngine;
 public class UIWidget : MonoBehaviour
 {
     public float alpha = 1;
+
+    internal override string Shown() { return gameObject.name + " alpha " + alpha; }
 }
 
 public class UILabel : UIWidget
