@@ -30,7 +30,7 @@ namespace UnityEngine
             foreach (var c in map.Values.OfType<Component>())
                 for (var t = c.GetType(); t != typeof(Object); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (f.GetValue(c) is Object o && map.ContainsKey(o) && f.Name != "gameObject")
+                        if (f.GetValue(c) is Object o && map.ContainsKey(o))
                             f.SetValue(c, map[o]);
             return copy;
         }
