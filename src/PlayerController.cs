@@ -143,11 +143,11 @@ public class PlayerController : ICharacter
         {
             yield return new WaitForSeconds(1f);
 
-            RaycastHit ray;
-            // Probes two units ahead for layer 4 within two units below a point one unit above the
-            // ground.
-            Physics.Raycast(new Ray(cachedTransform.position + Vector3.up + cachedTransform.forward * 2, Vector3.up * -1), out ray, 2);
-            isNearWater = ray.collider != null && ray.collider.gameObject.layer == 4;
+            RaycastHit hit;
+            // Probes two units ahead for the water layer within two units below a point one unit
+            // above the ground.
+            Physics.Raycast(new Ray(cachedTransform.position + Vector3.up + cachedTransform.forward * 2, Vector3.up * -1), out hit, 2);
+            isNearWater = hit.collider != null && hit.collider.gameObject.layer == Tags.LayerWater;
 
             // A pending meal takes priority over drinking, so the state is switched only when
             // nothing is edible.
