@@ -131,7 +131,7 @@ public class ICharacter : MonoBehaviour
 			popupColor = isCritical ? new Color(1f, 0f, 0f) : new Color(1f, 170f / 255, 170f / 255);
 		}
 
-        string popupText = isCritical ? String.Format(I18n.GetString("ui.crit_hit"), (int)(CRIT_MULTIPLIER), (int)damage) : String.Format(I18n.GetString("ui.damage_popup"), (int)(damage));
+        string popupText = isCritical ? String.Format(I18n.GetString("ui.crit_hit"), CRIT_MULTIPLIER, (int)damage) : String.Format(I18n.GetString("ui.damage_popup"), (int)(damage));
         ShowPopup(popupText, popupColor, 2, 2); 
 
         if (isCritical)

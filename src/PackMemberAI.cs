@@ -118,7 +118,7 @@ public class PackMemberAI : NpcAI
     {
         // Idle spot is 3.5 units to the player's side (right for member 1, left otherwise) and one
         // unit forward.
-        targetPosition = playerController.cachedTransform.position + playerController.cachedTransform.right * (memberNumber == 1 ? 1 : -1)  * 3.5f + playerController.cachedTransform.forward * 1;
+        targetPosition = playerController.cachedTransform.position + playerController.cachedTransform.right * (memberNumber == 1 ? 1 : -1)  * 3.5f + playerController.cachedTransform.forward;
     }
 
     /// <summary>

@@ -263,7 +263,7 @@ public class PlayerController : ICharacter
                 tween.ResetToBeginning();
                 tween.PlayForward();
 
-                yield return new WaitForSeconds(1 * Time.timeScale * 1);
+                yield return new WaitForSeconds(Time.timeScale);
 
                 anim.SetBool(hash.attack, false);
                 Time.timeScale = 1;
@@ -372,7 +372,7 @@ public class PlayerController : ICharacter
             {
                 localize.key = "ui.game_over";
                 localize.enabled = true;
-                NotificationLabel.GetLabel1().SetText(string.Format(I18n.GetString("ui.game_over")), 5, true);
+                NotificationLabel.GetLabel1().SetText(I18n.GetString("ui.game_over"), 5, true);
             }, 2));    
         }
 
