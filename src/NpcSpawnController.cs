@@ -36,7 +36,7 @@ public class NpcSpawnController : MonoBehaviour
     /// The level argument is ignored; Account.Level is read directly. npcs needs at least five
     /// entries, npcs[0] is always spawnable, 1 to 3 from level 5, 4 from level 10.
     /// </summary>
-    void UpdateSpawnList(int obj)
+    void UpdateSpawnList(int level)
     {
         npcsList.Clear();
         npcsList.Add(npcs[0]);

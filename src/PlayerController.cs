@@ -506,12 +506,12 @@ public class PlayerController : ICharacter
             StartCoroutine(Actions.SetBool(anim, hash.eat, false, 3));
             StartCoroutine(Actions.DelayCall(() => { IsInputEnabled = true; }, 3));
 
-            int HP_RESTORE = (int)(HpMax * 0.2f);
+            int hpRestore = (int)(HpMax * 0.2f);
             StartCoroutine(Actions.DelayCall(() =>
             {
                 if (IsAlive())
                 {
-                    var delta = Mathf.Clamp(HP_RESTORE, 0, HpMax - HpCurrent);
+                    var delta = Mathf.Clamp(hpRestore, 0, HpMax - HpCurrent);
                     Color popupColor = Color.green;
                     ShowPopup(String.Format(I18n.GetString("ui.regen_popup"), (int)delta), popupColor, 2, 0);
                     HpCurrent += delta;
