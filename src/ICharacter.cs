@@ -96,9 +96,7 @@ public class ICharacter : MonoBehaviour
 
 	protected virtual bool IsCrit()
 	{
-		int rnd = UnityEngine.Random.Range(0, 100);
-		
-		return rnd < crit;
+		return UnityEngine.Random.Range(0, 100) < crit;
 	}
 
     #region damage
@@ -119,7 +117,7 @@ public class ICharacter : MonoBehaviour
 			Die();
 		}
 
-		Color popupColor = new Color();
+		Color popupColor;
 		if (!isPlayer)
 		{
 			// Enemies get purple or light blue popups, the player red or pink; crits use the

@@ -348,8 +348,7 @@ public class PlayerController : ICharacter
                 {
                     HpCurrent += delta;
 
-                    Color popupColor = Color.green;
-                    ShowPopup(String.Format(I18n.GetString("ui.regen_popup"), (int)delta), popupColor, 2, 0);
+                    ShowPopup(String.Format(I18n.GetString("ui.regen_popup"), (int)delta), Color.green, 2, 0);
                 }
             }
         }
@@ -512,8 +511,7 @@ public class PlayerController : ICharacter
                 if (IsAlive())
                 {
                     var delta = Mathf.Clamp(hpRestore, 0, HpMax - HpCurrent);
-                    Color popupColor = Color.green;
-                    ShowPopup(String.Format(I18n.GetString("ui.regen_popup"), (int)delta), popupColor, 2, 0);
+                    ShowPopup(String.Format(I18n.GetString("ui.regen_popup"), (int)delta), Color.green, 2, 0);
                     HpCurrent += delta;
                 }
             }, 3));
