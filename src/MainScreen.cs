@@ -6,6 +6,11 @@ public class MainScreen : MonoBehaviour
     /// Decides whether Escape opens the quit dialog or cancels the one already shown.
     /// </summary>
     bool isDialogShown;
+
+    /// <summary>
+    /// The dialog cancels itself on Escape too; in the frame it closes, Escape is used up.
+    /// </summary>
+    int dialogClosedFrame = -1;
         
     public DialogScreen dialogScreen;
         
@@ -124,6 +129,7 @@ public class MainScreen : MonoBehaviour
     {
         dialogScreen.gameObject.SetActive(false);
         isDialogShown = false;
+        dialogClosedFrame = Time.frameCount;
 
         dialogScreen.OnCanceled -= OnCanceled;
         dialogScreen.OnConfirmed -= OnConfirmed;
@@ -136,7 +142,10 @@ public class MainScreen : MonoBehaviour
         {
             if (!isDialogShown)
             {
-                ButtonQuit();
+                if (dialogClosedFrame != Time.frameCount)
+                {
+                    ButtonQuit();
+                }
             }
             else
             {

@@ -84,6 +84,15 @@ public class GameTests
         Assert.Contains("Leave the forest?", output.ToString());
         scene.Execute("key escape");
         Assert.False(scene.objects["DialogScreen"].activeSelf);
+
+        // A main screen made after the dialog updates after it; Escape still only closes it.
+        var lateMainScreen = (GameObject)UnityEngine.Object.Instantiate(scene.objects["MainScreen"]);
+        scene.objects["MainScreen"].SetActive(false);
+        scene.Execute("key escape");
+        scene.Execute("key escape");
+        Assert.False(scene.objects["DialogScreen"].activeSelf);
+        lateMainScreen.SetActive(false);
+        scene.objects["MainScreen"].SetActive(true);
         scene.Execute("send MainScreen ButtonQuit");
         scene.Execute("send DialogScreen Confirmed");
         Assert.True(Application.isQuitting);

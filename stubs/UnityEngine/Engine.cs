@@ -12,6 +12,7 @@ namespace UnityEngine
         public static float time;
         public static float timeScale = 1;
         public static float deltaTime { get { return Engine.FRAME * timeScale; } }
+        public static int frameCount { get { return Engine.frame; } }
     }
 
     public class WaitForSeconds
