@@ -38,6 +38,12 @@ public class PackMemberAI : NpcAI
         attackTimer = attackTime;
     }
 
+    void OnDestroy()
+    {
+        playerController.OnPlayerAttacked -= OnPlayerAttacked;
+        playerController.OnPlayerStartedEat -= OnPlayerStartedEat;
+    }
+
     public void SetIdleState()
     {
         targetToAttack = null;
@@ -93,18 +99,18 @@ public class PackMemberAI : NpcAI
                             {
                                 // Stops in place to eat; clearing the target keeps this branch
                                 // from starting again, and after 3 seconds the member goes back to
-                                // Idle.
+                                // Idle unless the player has given it a new target meanwhile.
                                 targetPosition = cachedTransform.position;
                                 isEating = true;
                                 targetToAttack = null;
 
                                 StartCoroutine(Actions.SetBool(anim, hash.eat, true, 0));
                                 StartCoroutine(Actions.SetBool(anim, hash.eat, false, 3));
-                                StartCoroutine(Actions.DelayCall(() => { isEating = false; aiState = AiState.Idle; }, 3));
+                                StartCoroutine(Actions.DelayCall(() => { isEating = false; if (targetToAttack == null) aiState = AiState.Idle; }, 3));
 
                             }
                         }
-                        else
+                        else if (!isEating)
                         {
                             aiState = AiState.Idle;
                         }

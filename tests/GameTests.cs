@@ -336,9 +336,17 @@ public class GameTests
         Assert.True(boar.HpCurrent < 1000);
         boar.AddDamage(2000, Player.gameObject, false);
         scene.Execute("wait 0.6");
+        member.transform.position = boar.transform.position + Vector3.right * 20;
         scene.Execute("send HudScreen ButtonEat");
-        scene.Execute("wait 1");
+        scene.Execute("wait 3");
         Assert.True(member.GetComponent<Animator>().GetBool(HashIDs.Instance().eat));
+        Assert.Equal(NpcAI.AiState.Eat, member.aiState);
+
+        // An attack while the member still eats is not undone when its meal ends.
+        Prey(4, 3, 180).HpCurrent = 1000;
+        scene.Execute("send HudScreen ButtonAttack");
+        scene.Execute("wait 2.5");
+        Assert.Equal(NpcAI.AiState.Attack, member.aiState);
     }
 
     [Fact]
