@@ -336,6 +336,7 @@ public class GameTests
         Assert.True(boar.HpCurrent < 1000);
         boar.AddDamage(2000, Player.gameObject, false);
         scene.Execute("wait 0.6");
+        // From 20 units off the member walks about 2 s first, so its meal outlasts the wolf's.
         member.transform.position = boar.transform.position + Vector3.right * 20;
         scene.Execute("send HudScreen ButtonEat");
         scene.Execute("wait 3");
